@@ -8,12 +8,11 @@ namespace ZP1Engine
 		public static User User => ClassHandle<User>.Instance;
 		public static SaveManager Save => ClassHandle<SaveManager>.Instance;
 		
-		/// <summary>
-		/// saveSlot is not passed on; only Settings is initialized here.
-		/// </summary>
 		public void Initialize(string saveSlot)
 		{
 			Settings.Initialize();
+			User.Initialize();
+			Save.Initialize(parameter: saveSlot);
 		}
 	}
 }
