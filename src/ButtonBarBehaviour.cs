@@ -61,6 +61,7 @@ namespace ZP1Engine
 		public override void _Ready()
 		{
 			_isReady = true;
+			_prevEnable = _enable;
 			GetNode<Label>("ButtonGreen/Label").Text = Tr(_text);
 			GetNode<Label>("ButtonRed/Label").Text = Tr(_text);
 
