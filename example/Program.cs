@@ -78,7 +78,6 @@ namespace ZP1Engine.Example
 			{
 				var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 				var command = words.Length > 0 ? words[0] : "";
-				bool on = false;
 				if (words.Length == 1 && command == "press")
 				{
 					button.ButtonPressed();
@@ -92,13 +91,13 @@ namespace ZP1Engine.Example
 						_tree.Idle(0.1f);
 					}
 				}
-				else if (words.Length == 2 && command == "enable" && bool.TryParse(words[1], out on))
+				else if (words.Length == 2 && command == "enable" && bool.TryParse(words[1], out var enable))
 				{
-					button.Enable = on;
+					button.Enable = enable;
 				}
-				else if (words.Length == 2 && command == "sound" && bool.TryParse(words[1], out on))
+				else if (words.Length == 2 && command == "sound" && bool.TryParse(words[1], out var sound))
 				{
-					GameManager.Settings.SoundEnable = on;
+					GameManager.Settings.SoundEnable = sound;
 				}
 				else
 				{

@@ -1,3 +1,4 @@
+using System;
 using Godot;
 using Xunit;
 using ZP1Engine.Example;
@@ -26,7 +27,7 @@ namespace ZP1Engine.Tests
 
 		private void Wait(double seconds)
 		{
-			for (var frame = 0; frame < seconds * 10 - 0.5; frame++)
+			for (var frame = 0; frame < Math.Round(seconds * 10); frame++)
 			{
 				_tree.Idle(0.1f);
 			}
