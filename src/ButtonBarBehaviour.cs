@@ -154,8 +154,7 @@ namespace ZP1Engine
 		private void UpdateAutoklik()
 		{
 			_timer.Paused = false;
-			var interval = 1f;
-			_timer.WaitTime = interval;
+			_timer.WaitTime = 1;
 		}
 
 		private void UpdateOnOffAutoklik()
